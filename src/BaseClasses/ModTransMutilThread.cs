@@ -351,9 +351,7 @@ namespace ELVONIX.BaseClasses
                 sQueryText += " INNER JOIN sale_d AS d ON m.midx = d.midx";
                 sQueryText += " INNER JOIN product_m AS p ON p.code = d.pcode";
                 sQueryText += " INNER JOIN customers AS c ON m.ccode = c.code";
-                // This joins on code1, while the B3 sales query joins on code2, so the two sheets
-                // can match different products.
-                sQueryText += " INNER JOIN hills_product AS h ON p.code1 = h.code";
+                sQueryText += " INNER JOIN hills_product AS h ON p.code2 = h.code";
                 sQueryText += " INNER JOIN employees AS e ON c.charge_code = e.code";
                 sQueryText += " WHERE";
                 sQueryText += " m.dealdate BETWEEN '" + EscapeSql(m_sStartDate) + "' AND '" + EscapeSql(m_sEndDate) + "'";  
