@@ -5,6 +5,7 @@
 # (one central, one B3 agency, one B5 agency) from src/Sql with their logins, then runs dotnet test.
 set -euo pipefail
 cd "$(dirname "$0")/.."
+export PATH="$PATH:/usr/sbin:/sbin"
 
 if ! command -v mono >/dev/null || ! command -v mariadbd >/dev/null; then
     apt-get update
