@@ -97,8 +97,7 @@ namespace MjLib.DB
         /// </summary>
         public void InsertAppendA(StringBuilder _sb, object _value)
         {
-            if (_sb.Length > 0) { _sb.Append(", "); }
-            _sb.Append(QuoteText(_value));
+            AppendItem(_sb, QuoteText(_value));
         }
 
         /// <summary>
@@ -107,8 +106,7 @@ namespace MjLib.DB
         public void InsertAppendN(StringBuilder _sb, object _value)
         {
             string sValue = Convert.ToString(_value, CultureInfo.InvariantCulture);
-            if (_sb.Length > 0) { _sb.Append(", "); }
-            _sb.Append(sValue == string.Empty ? "NULL" : sValue);
+            AppendItem(_sb, sValue == string.Empty ? "NULL" : sValue);
         }
 
         /// <summary>
@@ -116,8 +114,14 @@ namespace MjLib.DB
         /// </summary>
         public void UpdateAppendA(StringBuilder _sb, string _field, object _value)
         {
+            AppendItem(_sb, _field + " = " + QuoteText(_value));
+        }
+
+        // Every item but the first is preceded by ", ".
+        private static void AppendItem(StringBuilder _sb, string _item)
+        {
             if (_sb.Length > 0) { _sb.Append(", "); }
-            _sb.Append(_field).Append(" = ").Append(QuoteText(_value));
+            _sb.Append(_item);
         }
 
         private string QuoteText(object _value)

@@ -8,6 +8,6 @@ namespace DevExpress.Data
     /// </summary>
     public enum UnboundColumnType
     {
-        Bound, Integer, Decimal, DateTime, String, Boolean, Object
+        Bound, String
     }
 }

@@ -12,15 +12,13 @@ namespace Microsoft.Office.Interop.Excel
     public class Range
     {
         private readonly IXLWorksheet m_xlWorksheet;
-        private readonly bool m_bColumns; // true for Columns: [index] is then a column
 
         internal readonly int FirstRow, FirstColumn, LastRow, LastColumn;
 
-        internal Range(IXLWorksheet _xlWorksheet, int _iFirstRow, int _iFirstColumn, int _iLastRow, int _iLastColumn, bool _bColumns = false)
+        internal Range(IXLWorksheet _xlWorksheet, int _iFirstRow, int _iFirstColumn, int _iLastRow, int _iLastColumn)
         {
             m_xlWorksheet = _xlWorksheet;
             FirstRow = _iFirstRow; FirstColumn = _iFirstColumn; LastRow = _iLastRow; LastColumn = _iLastColumn;
-            m_bColumns = _bColumns;
         }
 
         /// <summary>
@@ -32,24 +30,19 @@ namespace Microsoft.Office.Interop.Excel
             set { GetCell(Convert.ToInt32(_oRow), Convert.ToInt32(_oColumn)).Write(0, 0, (object)value); }
         }
 
-        /// <summary>On Columns the index-th column; otherwise the index-th cell, row by row.</summary>
+        /// <summary>The index-th column of the range; the callers index Columns.</summary>
         public dynamic this[object _oIndex]
         {
             get
             {
-                int iIndex = Convert.ToInt32(_oIndex) - 1;
-                if (m_bColumns)
-                {
-                    return new Range(m_xlWorksheet, FirstRow, FirstColumn + iIndex, LastRow, FirstColumn + iIndex);
-                }
-                int iWidth = LastColumn - FirstColumn + 1;
-                return GetCell(iIndex / iWidth + 1, iIndex % iWidth + 1);
+                int iColumn = FirstColumn + Convert.ToInt32(_oIndex) - 1;
+                return new Range(m_xlWorksheet, FirstRow, iColumn, LastRow, iColumn);
             }
         }
 
         public Range Columns
         {
-            get { return new Range(m_xlWorksheet, FirstRow, FirstColumn, LastRow, LastColumn, true); }
+            get { return this; }
         }
 
         public Range EntireColumn

@@ -7,7 +7,6 @@ namespace Microsoft.Office.Interop.Excel
     public class Workbook
     {
         private readonly XLWorkbook m_xlWorkbook = new XLWorkbook();
-        private string m_sPath;
 
         internal Workbook()
         {
@@ -27,19 +26,14 @@ namespace Microsoft.Office.Interop.Excel
             XlSaveAsAccessMode _eAccessMode = XlSaveAsAccessMode.xlNoChange, object _oConflictResolution = null,
             object _oAddToMru = null, object _oTextCodepage = null, object _oTextVisualLayout = null, object _oLocal = null)
         {
-            m_sPath = (string)_oFilename;
-            m_xlWorkbook.SaveAs(m_sPath);
+            m_xlWorkbook.SaveAs((string)_oFilename);
         }
 
         /// <summary>
-        /// Saves first only when _oSaveChanges is true and the workbook has a path already.
+        /// Ends the workbook; the callers have saved it already, so _oSaveChanges is ignored.
         /// </summary>
         public void Close(object _oSaveChanges = null)
         {
-            if (_oSaveChanges is bool && (bool)_oSaveChanges && m_sPath != null)
-            {
-                m_xlWorkbook.Save();
-            }
             m_xlWorkbook.Dispose();
         }
     }
