@@ -326,7 +326,7 @@ namespace ELVONIX.BaseClasses
                     case "pcode": column.Namespace = "관리코드"; break;
                     case "pname": column.Namespace = "상품명"; break;
                     case "pnorm": column.Namespace = "규격"; break;
-                    case "pnuit": column.Namespace = "단위"; break;
+                    case "pnuit": case "punit": column.Namespace = "단위"; break;
                     case "oname": column.Namespace = "사업장명"; break;
                     case "qty": column.Namespace = "최종재고"; break;
                     default: break;

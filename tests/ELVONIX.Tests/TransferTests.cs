@@ -91,6 +91,7 @@ namespace ELVONIX.Tests
 
                 IXLWorksheet stock = workbook.Worksheet("재고");
                 Assert.Equal("관리코드", stock.Cell(1, 1).GetString());
+                Assert.Equal("단위", stock.Cell(1, 4).GetString());
                 Assert.Equal("최종재고", stock.Cell(1, 6).GetString());
                 Assert.Equal(new[] { "HP001", "XX999" }, new[] { stock.Cell(2, 1).GetString(), stock.Cell(3, 1).GetString() });
                 Assert.Equal(10, stock.Cell(2, 6).GetDouble());
