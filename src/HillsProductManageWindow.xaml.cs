@@ -452,8 +452,9 @@ namespace ELVONIX
             int nDeleteCount = 0;
             for (int i = 0; i < arrCodes.Length; ++i)
             {
-                // Deletion stops at the first code that fails validation or deletion. The return
-                // value counts only the codes removed before that.
+                // Deletion stops at the first code that fails validation or deletion, and the
+                // progress bar still closes. The return value counts only the codes removed before
+                // that.
                 if (!m_dbObject_Prod.IsValidDelete(arrCodes[i]))
                 {
                     if (m_dbObject_Prod.LastInvalidErrMessage != string.Empty)
@@ -465,12 +466,12 @@ namespace ELVONIX
                         MessageBox.Show(Properties.Resources.Str03985);
                     }
 
-                    return nDeleteCount;
+                    break;
                 }
 
                 if (!m_dbObject_Prod.DeleteRow(arrCodes[i]))
                 {
-                    return nDeleteCount;
+                    break;
                 }
                 nDeleteCount++;
 
@@ -593,6 +594,11 @@ namespace ELVONIX
                     // RejectChanges puts the row back to its last accepted values, undoing the
                     // grid edit.
                     nRow.RejectChanges();
+                }
+                else
+                {
+                    // The saved values are accepted, so a later failed edit goes back to them.
+                    nRow.AcceptChanges();
                 }
             }
 
@@ -819,6 +825,7 @@ namespace ELVONIX
         // 엑셀시트 가져오기
         private bool InitExcelSheet()
         {
+            OleDbConnection conn = null;
             try
             {
                 if (m_FilePath == "" || !File.Exists(m_FilePath))
@@ -827,7 +834,7 @@ namespace ELVONIX
                     return false;
                 }
 
-                OleDbConnection conn = new OleDbConnection(GMod.GetExcelConnectString(m_FilePath));
+                conn = new OleDbConnection(GMod.GetExcelConnectString(m_FilePath));
                 conn.Open();
                 DataTable sheets = conn.GetOleDbSchemaTable(OleDbSchemaGuid.Tables, null);
 
@@ -864,7 +871,11 @@ namespace ELVONIX
                     }
 
                     // Only sheets that return at least one row are offered in the combo box.
-                    bool bExistData = new OleDbCommand("SELECT * FROM [" + sheets.Rows[i]["TABLE_NAME"].ToString() + "]", conn).ExecuteReader().HasRows;
+                    bool bExistData;
+                    using (OleDbDataReader reader = new OleDbCommand("SELECT * FROM [" + sheets.Rows[i]["TABLE_NAME"].ToString() + "]", conn).ExecuteReader())
+                    {
+                        bExistData = reader.HasRows;
+                    }
 
                     if (!bExistData) { continue; }
 
@@ -892,6 +903,11 @@ namespace ELVONIX
                 MsgBox.ShowInformation(_e.Message);
                 return false;
             }
+            finally
+            {
+                // Closed on every path, so a failed read does not keep the file locked.
+                if (conn != null) { conn.Close(); }
+            }
 
             return true;
         }
@@ -912,6 +928,7 @@ namespace ELVONIX
         {
             // 순번 재임시
             int _ordercnt = 0;
+            OleDbConnection conn = null;
 
             try
             {
@@ -920,7 +937,7 @@ namespace ELVONIX
                     return false;
                 }
 
-                OleDbConnection conn = new OleDbConnection(GMod.GetExcelConnectString(m_FilePath));
+                conn = new OleDbConnection(GMod.GetExcelConnectString(m_FilePath));
                 conn.Open();
 
                 OleDbCommand cmdSelect = new OleDbCommand("SELECT * FROM [" + cmbSheet.SelectedValue.ToString() + "]", conn);
@@ -967,6 +984,10 @@ namespace ELVONIX
                 MsgBox.ShowInformation(_e.Message);
                 return false;
             }
+            finally
+            {
+                if (conn != null) { conn.Close(); }
+            }
 
             return true;
         }
@@ -1008,9 +1029,11 @@ namespace ELVONIX
             string strQuery = string.Empty;
 
             // The whole list is cleared before any insert, so the uploaded sheet replaces the list
-            // rather than merging into it.
+            // rather than merging into it. The delete and the inserts run in one transaction, so a
+            // failed insert leaves the old list as it was.
             strQuery = "DELETE FROM hills_product";
 
+            GVar.Db.ExecuteNonQuerySilent("START TRANSACTION");
             GVar.Db.ExecuteNonQuerySilent(strQuery);
 
             WaitDialog progress = new WaitDialog(Application.Current.MainWindow, "상품정보 신규갱신중..");
@@ -1047,9 +1070,8 @@ namespace ELVONIX
                     {
                         if (GVar.Db.ExecuteNonQuery(allQuery.ToString()) <= 0)
                         {
-                            // A failed statement stops the upload. The rows already written stay
-                            // in the emptied table, and the final call below still runs whatever
-                            // is buffered.
+                            // A failed statement stops the upload. The final call below still
+                            // runs whatever is buffered, and a failure there rolls back.
                             break;
                         }
 
@@ -1074,10 +1096,12 @@ namespace ELVONIX
             // table. With no rows, this would send the bare header.
             if (GVar.Db.ExecuteNonQuery(allQuery.ToString()) <= 0)
             {
+                GVar.Db.ExecuteNonQuerySilent("ROLLBACK");
                 progress.Close();
                 return;
             }
 
+            GVar.Db.ExecuteNonQuerySilent("COMMIT");
             progress.Close();
 
 

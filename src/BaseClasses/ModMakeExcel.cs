@@ -60,134 +60,141 @@ namespace ELVONIX.BaseClasses
             Excel.Workbook stock_workbook = sale_ExApp.Workbooks.Add(Type.Missing);
             Excel.Workbook cust_workbook = sale_ExApp.Workbooks.Add(Type.Missing);
 
-            // Each row of m_dtTable describes one agency database. Rows whose connection fails are
-            // skipped without a log entry, and the loop goes on to the next agency.
-            foreach (DataRow drTrans in m_dtTable.Rows)
+            try
             {
-                sAgencyName = drTrans["agency_cust_arias"].ToString();
-
-                if (drTrans["agency_type"].ToString() == "1") { b3VersionYn = true; }
-                else { b3VersionYn = false; }
-
-                // The shared m_db connection is closed before every open, because each agency row
-                // points it at a different host and database. DB_Close swallows errors, so closing
-                // an already closed connection is harmless.
-                DB_Close();
-                if (DB_Open(drTrans))
+                // Each row of m_dtTable describes one agency database. Rows whose connection fails are
+                // skipped without a log entry, and the loop goes on to the next agency.
+                foreach (DataRow drTrans in m_dtTable.Rows)
                 {
-                    // The consent flag is read from the agency's own database through m_db, so
-                    // this must come after DB_Open. Any value above zero counts as consent. With
-                    // zero, none of the three fetches run and the agency contributes no rows,
-                    // although the progress bar still advances. int.Parse throws if the stored
-                    // value is not an integer.
-                    int iAgree = int.Parse(GVar.ConfigDB.GetValue_Agency("힐스펫동의여부", "0", m_db, true));
+                    sAgencyName = drTrans["agency_cust_arias"].ToString();
 
-                    // The temp tables are reset on every pass so that a skipped fetch cannot
-                    // re-add the previous agency's rows.
-                    dtSale_Temp = null;
-                    dtStock_Temp = null;
-                    dtCust_Temp = null;
+                    if (drTrans["agency_type"].ToString() == "1") { b3VersionYn = true; }
+                    else { b3VersionYn = false; }
 
-                    // The bar advances three steps per opened agency, one before each fetch, so
-                    // its maximum should be three times the agency count.
-                    UpdateProgressUtil.SetValue(m_PresentProgressBar, (int)m_PresentProgressBar.Value + 1); //프로그레스바 증가
-
-                    if (iAgree > 0)
+                    // The shared m_db connection is closed before every open, because each agency row
+                    // points it at a different host and database. DB_Close swallows errors, so closing
+                    // an already closed connection is harmless.
+                    DB_Close();
+                    if (DB_Open(drTrans))
                     {
-                        SetSaleDataTable_Combine(b3VersionYn, sAgencyName, drTrans["agency_name_sale"].ToString(), out dtSale_Temp);
-                    }
+                        // The consent flag is read from the agency's own database through m_db, so
+                        // this must come after DB_Open. Any value above zero counts as consent. With
+                        // zero, none of the three fetches run and the agency contributes no rows,
+                        // although the progress bar still advances. int.Parse throws if the stored
+                        // value is not an integer.
+                        int iAgree = int.Parse(GVar.ConfigDB.GetValue_Agency("힐스펫동의여부", "0", m_db, true));
 
-                    // Rows are copied column by column into the base table by column name. Every
-                    // column in the fetched table must also exist in the base table, or the
-                    // indexer throws. Extra base columns, such as hills_channel_nm when channel
-                    // output is off, stay DBNull.
-                    if (dtSale_Temp != null && dtSale_Temp.Rows.Count > 0)
-                    {
-                        foreach (DataRow drSale in dtSale_Temp.Rows)
+                        // The temp tables are reset on every pass so that a skipped fetch cannot
+                        // re-add the previous agency's rows.
+                        dtSale_Temp = null;
+                        dtStock_Temp = null;
+                        dtCust_Temp = null;
+
+                        // The bar advances three steps per opened agency, one before each fetch, so
+                        // its maximum should be three times the agency count.
+                        UpdateProgressUtil.SetValue(m_PresentProgressBar, (int)m_PresentProgressBar.Value + 1); //프로그레스바 증가
+
+                        if (iAgree > 0)
                         {
-                            // NewRow on the base table keeps its column order and its header text
-                            // (held in Namespace), whatever order the agency query produced.
-                            DataRow drNewTemp = dtSaleTable.NewRow();
-                            foreach (DataColumn item in dtSale_Temp.Columns)
-                            {
-                                drNewTemp[item.ColumnName] = drSale[item.ColumnName];
-                            }
-                            dtSaleTable.Rows.Add(drNewTemp);
+                            SetSaleDataTable_Combine(b3VersionYn, sAgencyName, drTrans["agency_name_sale"].ToString(), out dtSale_Temp);
                         }
-                    }
 
-                    UpdateProgressUtil.SetValue(m_PresentProgressBar, (int)m_PresentProgressBar.Value + 1); //프로그레스바 증가
-
-                    if (iAgree > 0)
-                    {
-                        SetStockDataTable_Combine(b3VersionYn, drTrans["agency_name_stock"].ToString(), out dtStock_Temp);
-                    }
-
-                    if (dtStock_Temp != null && dtStock_Temp.Rows.Count > 0)
-                    {
-                        foreach (DataRow drStock in dtStock_Temp.Rows)
+                        // Rows are copied column by column into the base table by column name. Every
+                        // column in the fetched table must also exist in the base table, or the
+                        // indexer throws. Extra base columns, such as hills_channel_nm when channel
+                        // output is off, stay DBNull.
+                        if (dtSale_Temp != null && dtSale_Temp.Rows.Count > 0)
                         {
-                            DataRow drNewTemp = dtStockTable.NewRow();
-                            foreach (DataColumn item in dtStock_Temp.Columns)
+                            foreach (DataRow drSale in dtSale_Temp.Rows)
                             {
-                                drNewTemp[item.ColumnName] = drStock[item.ColumnName];
+                                // NewRow on the base table keeps its column order and its header text
+                                // (held in Namespace), whatever order the agency query produced.
+                                DataRow drNewTemp = dtSaleTable.NewRow();
+                                foreach (DataColumn item in dtSale_Temp.Columns)
+                                {
+                                    drNewTemp[item.ColumnName] = drSale[item.ColumnName];
+                                }
+                                dtSaleTable.Rows.Add(drNewTemp);
                             }
-                            dtStockTable.Rows.Add(drNewTemp);
                         }
-                    }
 
-                    UpdateProgressUtil.SetValue(m_PresentProgressBar, (int)m_PresentProgressBar.Value + 1); //프로그레스바 증가
+                        UpdateProgressUtil.SetValue(m_PresentProgressBar, (int)m_PresentProgressBar.Value + 1); //프로그레스바 증가
 
-                    if (iAgree > 0)
-                    {
-                        SetCustDataTable_Combine(b3VersionYn, sAgencyName, drTrans["agency_name_cust"].ToString(), out dtCust_Temp);
-                    }
-
-                    if (dtCust_Temp != null && dtCust_Temp.Rows.Count > 0)
-                    {
-                        foreach (DataRow drCust in dtCust_Temp.Rows)
+                        if (iAgree > 0)
                         {
-                            DataRow drNewTemp = dtCustTable.NewRow();
-                            foreach (DataColumn item in dtCust_Temp.Columns)
+                            SetStockDataTable_Combine(b3VersionYn, drTrans["agency_name_stock"].ToString(), out dtStock_Temp);
+                        }
+
+                        if (dtStock_Temp != null && dtStock_Temp.Rows.Count > 0)
+                        {
+                            foreach (DataRow drStock in dtStock_Temp.Rows)
                             {
-                                drNewTemp[item.ColumnName] = drCust[item.ColumnName];
+                                DataRow drNewTemp = dtStockTable.NewRow();
+                                foreach (DataColumn item in dtStock_Temp.Columns)
+                                {
+                                    drNewTemp[item.ColumnName] = drStock[item.ColumnName];
+                                }
+                                dtStockTable.Rows.Add(drNewTemp);
                             }
-                            dtCustTable.Rows.Add(drNewTemp);
+                        }
+
+                        UpdateProgressUtil.SetValue(m_PresentProgressBar, (int)m_PresentProgressBar.Value + 1); //프로그레스바 증가
+
+                        if (iAgree > 0)
+                        {
+                            SetCustDataTable_Combine(b3VersionYn, sAgencyName, drTrans["agency_name_cust"].ToString(), out dtCust_Temp);
+                        }
+
+                        if (dtCust_Temp != null && dtCust_Temp.Rows.Count > 0)
+                        {
+                            foreach (DataRow drCust in dtCust_Temp.Rows)
+                            {
+                                DataRow drNewTemp = dtCustTable.NewRow();
+                                foreach (DataColumn item in dtCust_Temp.Columns)
+                                {
+                                    drNewTemp[item.ColumnName] = drCust[item.ColumnName];
+                                }
+                                dtCustTable.Rows.Add(drNewTemp);
+                            }
                         }
                     }
                 }
+                // Sheets are written only after all agencies are merged, so each workbook holds a
+                // single sheet with every agency's rows.
+                AddDataTableToSheet(sale_workbook, dtSaleTable, "sales");
+                AddDataTableToSheet(stock_workbook, dtStockTable, "inventory");
+                AddDataTableToSheet(cust_workbook, dtCustTable, "ws accounts");
+
+                // The workbooks are saved into the cloud-transfer folder next to the executable. The
+                // folder must already exist, because SaveAs does not create it.
+                sale_workbook.SaveAs(m_sMainFilePath + @"\" + m_sSaleFileName);
+                stock_workbook.SaveAs(m_sMainFilePath + @"\" + m_sStockFileName);
+                cust_workbook.SaveAs(m_sMainFilePath + @"\" + m_sCustFileName);
+
+                // Returns true on every path that completes. Failed fetches are recorded only through
+                // SaveTransDet, not in this result.
+                return true;
             }
-            // Sheets are written only after all agencies are merged, so each workbook holds a
-            // single sheet with every agency's rows.
-            AddDataTableToSheet(sale_workbook, dtSaleTable, "sales");
-            AddDataTableToSheet(stock_workbook, dtStockTable, "inventory");
-            AddDataTableToSheet(cust_workbook, dtCustTable, "ws accounts");
+            finally
+            {
+                // The last agency's connection is closed here, because the loop only closes one
+                // before opening the next; it and Excel are released on every path, also when a
+                // fetch or a save throws.
+                DB_Close();
 
-            // The last agency's connection is closed here, because the loop only closes one before
-            // opening the next.
-            DB_Close();
+                // Close(false) does not save again: the workbooks were saved above, or the save
+                // failed. Each COM reference is released before Quit so that the Excel process can
+                // exit.
+                sale_workbook.Close(false);
+                Marshal.ReleaseComObject(sale_workbook);
+                stock_workbook.Close(false);
+                Marshal.ReleaseComObject(stock_workbook);
+                cust_workbook.Close(false);
+                Marshal.ReleaseComObject(cust_workbook);
 
-            // The workbooks are saved into the cloud-transfer folder next to the executable. The
-            // folder must already exist, because SaveAs does not create it.
-            sale_workbook.SaveAs(m_sMainFilePath + @"\" + m_sSaleFileName);
-            stock_workbook.SaveAs(m_sMainFilePath + @"\" + m_sStockFileName);
-            cust_workbook.SaveAs(m_sMainFilePath + @"\" + m_sCustFileName);
-
-            // Close(false) is used because the workbooks were already saved. Each COM reference is
-            // released before Quit so that the Excel process can exit.
-            sale_workbook.Close(false);
-            Marshal.ReleaseComObject(sale_workbook);
-            stock_workbook.Close(false);
-            Marshal.ReleaseComObject(stock_workbook);
-            cust_workbook.Close(false);
-            Marshal.ReleaseComObject(cust_workbook);
-
-            sale_ExApp.Quit();
-            Marshal.ReleaseComObject(sale_ExApp);
-
-            // Returns true on every path that completes. Failed fetches are recorded only through
-            // SaveTransDet, not in this result.
-            return true;
+                sale_ExApp.Quit();
+                Marshal.ReleaseComObject(sale_ExApp);
+            }
         }
 
         /// <summary>
@@ -912,37 +919,40 @@ namespace ELVONIX.BaseClasses
             }
 
             // The data range starts at row 2, under the header. For example, 3 rows by 10 columns
-            // gives A2 to J4. With zero rows the corner becomes row 1, but the merge always leaves
-            // at least the base table's rows or none; a rowCount of 0 yields a zero-length array.
-            Excel.Range c1 = worksheet.Range[worksheet.Cells[2, 1], worksheet.Cells[rowCount + 1, colCount]];
-
-            // Number value convert to text...
-            for (int col = 0; col < colCount; col++)
+            // gives A2 to J4. With zero rows, as when no agency consents, there is no data range
+            // and only the header row is written.
+            if (rowCount > 0)
             {
-                // Number formats are set before the values are written, so text columns stay text.
-                // String columns use "@", which keeps codes with leading zeros, such as 00123,
-                // from turning into numbers.
-                if (dataTable.Columns[col].DataType == typeof(System.Int32))
-                {
-                    c1.Columns[col + 1].NumberFormat = "0";
-                }
-                else if (dataTable.Columns[col].DataType == typeof(System.Decimal))
-                {
-                    // Decimal and double columns get thousands separators with no decimals, so
-                    // 1234567.4 displays as 1,234,567.
-                    c1.Columns[col + 1].NumberFormat = "#,##0";
-                }
-                else if (dataTable.Columns[col].DataType == typeof(System.Double))
-                {
-                    c1.Columns[col + 1].NumberFormat = "#,##0";
-                }
-                else if (dataTable.Columns[col].DataType == typeof(System.String))
-                {
-                    c1.Columns[col + 1].NumberFormat = "@";
-                }
-            }
+                Excel.Range c1 = worksheet.Range[worksheet.Cells[2, 1], worksheet.Cells[rowCount + 1, colCount]];
 
-            c1.Value2 = valueArray;
+                // Number value convert to text...
+                for (int col = 0; col < colCount; col++)
+                {
+                    // Number formats are set before the values are written, so text columns stay text.
+                    // String columns use "@", which keeps codes with leading zeros, such as 00123,
+                    // from turning into numbers.
+                    if (dataTable.Columns[col].DataType == typeof(System.Int32))
+                    {
+                        c1.Columns[col + 1].NumberFormat = "0";
+                    }
+                    else if (dataTable.Columns[col].DataType == typeof(System.Decimal))
+                    {
+                        // Decimal and double columns get thousands separators with no decimals, so
+                        // 1234567.4 displays as 1,234,567.
+                        c1.Columns[col + 1].NumberFormat = "#,##0";
+                    }
+                    else if (dataTable.Columns[col].DataType == typeof(System.Double))
+                    {
+                        c1.Columns[col + 1].NumberFormat = "#,##0";
+                    }
+                    else if (dataTable.Columns[col].DataType == typeof(System.String))
+                    {
+                        c1.Columns[col + 1].NumberFormat = "@";
+                    }
+                }
+
+                c1.Value2 = valueArray;
+            }
 
             Excel.Range c2 = worksheet.Range[worksheet.Cells[1, 1], worksheet.Cells[1, dataTable.Columns.Count]];
             // AutoFit runs after the data is written, so the widths cover both headers and values.

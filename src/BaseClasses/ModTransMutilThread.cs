@@ -19,7 +19,7 @@ namespace ELVONIX.BaseClasses
     {
         private bool _bSuccYn;
         /// <summary>
-        /// Read after the done event is set; false when the DB connection fails.
+        /// Read after the done event is set; false when the DB connection or the export fails.
         /// </summary>
         public bool m_bSuccYn
         {
@@ -69,15 +69,25 @@ namespace ELVONIX.BaseClasses
             // InvalidCastException.
             int threadIndex = (int)threadContext;
 
-            // If TransCloud throws, the line that sets the event is never reached and a WaitAll on
-            // it blocks.
-            _bSuccYn = TransCloud();
-            if (_bSuccYn)
+            try
             {
-                _iCode = (int)m_nRow["code"];
+                _bSuccYn = TransCloud();
+                if (_bSuccYn)
+                {
+                    _iCode = (int)m_nRow["code"];
+                }
             }
-            // Set last, so a waiter reading m_bSuccYn and m_iCode sees their final values.
-            _doneEvent.Set();
+            catch (Exception)
+            {
+                // An export that throws counts as failed.
+                _bSuccYn = false;
+            }
+            finally
+            {
+                // Set last and on every path, so a waiter is never left blocking and reads the
+                // final m_bSuccYn and m_iCode.
+                _doneEvent.Set();
+            }
         }
 
         /// <summary>
@@ -89,11 +99,16 @@ namespace ELVONIX.BaseClasses
         {
             // Nothing else runs when the connection cannot be opened; the result is simply false.
             if (!DB_Open()) { return false; } // DB 접속           
-            bool resultValue = TransCloudExcel(); // Data를 데이터셋으로 엑셀 만들어서, 해당 위치에 저장 ***
-            // Closed before returning, whatever the export result, so the connection is not held
-            // by the pool thread.
-            DB_Close(); // DB 연결 해제
-            return resultValue;
+            try
+            {
+                return TransCloudExcel(); // Data를 데이터셋으로 엑셀 만들어서, 해당 위치에 저장 ***
+            }
+            finally
+            {
+                // Closed before returning, whatever the export result or exception, so the
+                // connection is not held by the pool thread.
+                DB_Close(); // DB 연결 해제
+            }
         }
 
         private bool DB_Open()
@@ -185,22 +200,35 @@ namespace ELVONIX.BaseClasses
             Excel.Workbook workbook = excelApp.Workbooks.Add();
             #endregion
             #region 각 Sheet별 Excel내에 입력
-            // Every new sheet is inserted at position 1, so the last one added ends up first:
-            // final order is 매출, 재고, 거래처, followed by the workbook's default sheets.
-            AddDataTableToSheet(workbook, dtCustTable, "거래처");
-            AddDataTableToSheet(workbook, dtStockTable, "재고");
-            AddDataTableToSheet(workbook, dtSaleTable, "매출");
+            try
+            {
+                // Every new sheet is inserted at position 1, so the last one added ends up first:
+                // final order is 매출, 재고, 거래처, followed by the workbook's default sheets.
+                AddDataTableToSheet(workbook, dtCustTable, "거래처");
+                AddDataTableToSheet(workbook, dtStockTable, "재고");
+                AddDataTableToSheet(workbook, dtSaleTable, "매출");
 
-            // 파일 저장
-            workbook.SaveAs(sFilePath + @"\" + sFileName,
-                Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing,
-                Excel.XlSaveAsAccessMode.xlNoChange,
-                Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
-            // Quit runs only when the save succeeds; an exception anywhere earlier leaves the
-            // Excel process open.
-            excelApp.Quit();
+                // 파일 저장
+                workbook.SaveAs(sFilePath + @"\" + sFileName,
+                    Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing,
+                    Excel.XlSaveAsAccessMode.xlNoChange,
+                    Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
 
-            return true;
+                return true;
+            }
+            finally
+            {
+                // The workbook is closed without saving again and Excel quits, whether or not the
+                // save succeeded; the COM references, where they are COM objects, are released so
+                // the process can end.
+                workbook.Close(false);
+                excelApp.Quit();
+                if (Marshal.IsComObject(excelApp))
+                {
+                    Marshal.ReleaseComObject(workbook);
+                    Marshal.ReleaseComObject(excelApp);
+                }
+            }
             #endregion
         }
 
@@ -295,8 +323,6 @@ namespace ELVONIX.BaseClasses
                 // office.
                 sQueryText += " GROUP BY s.ocode, p.code2, p.name, p.norm, p.unit, o.comp_name";
                 sQueryText += " ORDER BY p.code2";
-                // Only the first 10 rows by product code are exported.
-                sQueryText += " LIMIT 10";
                 #endregion
             }
             else
@@ -315,7 +341,6 @@ namespace ELVONIX.BaseClasses
                 sQueryText += " INNER JOIN office AS o ON i.ocode = o.code";
                 sQueryText += " GROUP BY p.code2, p.pname, p.pnorm, p.punit, i.ocode, o.compname";
                 sQueryText += " ORDER BY p.code2";
-                sQueryText += " LIMIT 10";
                 #endregion
             }
             _dtTable = m_db.GetDataTable(sQueryText, true, false);

@@ -100,14 +100,16 @@ namespace ELVONIX.DbObject
                 DbDataReader dr;
                 if (!m_db.ExecuteReader(strSql, out dr, true)) return false;
 
-                while (dr.Read())
+                // Disposed on every path, so a throw in the loop does not leave the reader open.
+                using (dr)
                 {
-                    // A duplicate optname makes Add throw, which is caught below and makes the
-                    // whole load return false.
-                    m_data.Add(dr[0].ToString(), dr[1].ToString());
+                    while (dr.Read())
+                    {
+                        // A duplicate optname makes Add throw, which is caught below and makes the
+                        // whole load return false.
+                        m_data.Add(dr[0].ToString(), dr[1].ToString());
+                    }
                 }
-
-                dr.Dispose();
             }
             catch (Exception ex)
             {

@@ -10,7 +10,7 @@ namespace ELVONIX.Modules
         /// <summary>
         /// Replaces the agency's hills_product with every listed product that has a code (the
         /// window's list ends with its empty entry row). True only when the connection and every
-        /// statement succeeded.
+        /// statement succeeded; otherwise the agency's list is left as it was.
         /// </summary>
         public static bool SyncProd(DataTable _dtProd, DataRow _nRow)
         {
@@ -21,7 +21,7 @@ namespace ELVONIX.Modules
             if (!db.OpenDB(_nRow["agency_dbip"].ToString(), _nRow["agency_dbname"].ToString(), _nRow["agency_id"].ToString() + "_gr", sPwd, ";allow user variables=true;CharSet=utf8;default command timeout=0;")) { return false; }
 
             DateTime dtNow = DateTime.Now;
-            bool bOk = db.ExecuteNonQuery("DELETE FROM hills_product") >= 0;
+            bool bOk = db.ExecuteNonQuery("START TRANSACTION") >= 0 && db.ExecuteNonQuery("DELETE FROM hills_product") >= 0;
 
             foreach (DataRow drProd in _dtProd.Rows)
             {
@@ -32,6 +32,7 @@ namespace ELVONIX.Modules
                     new object[] { drProd["code"], drProd["name"], drProd["ordercnt"], dtNow }) > 0;
             }
 
+            bOk = db.ExecuteNonQuery(bOk ? "COMMIT" : "ROLLBACK") >= 0 && bOk;
             db.CloseDB(true);
             return bOk;
         }

@@ -61,6 +61,14 @@ namespace ELVONIX.Tests
             Assert.Equal(new[] { "HP001", "HP002" }, dtSynced.Rows.Cast<DataRow>().Select(r => r["code"].ToString()));
             Assert.Equal("힐스 B", dtSynced.Rows[1]["name"]);
             Assert.Equal(5, dtSynced.Rows[1]["ordercnt"]);
+
+            // A code longer than the agency's column fails its insert: the agency keeps its list.
+            DataRow drLong = dtProd.NewRow();
+            drLong["code"] = new string('Z', 51);
+            dtProd.Rows.Add(drLong);
+            TestDb.Exec(dbAgency, "DELETE FROM hills_product", "INSERT INTO hills_product (code, name, ordercnt) VALUES ('OLD', '옛 상품', 1)");
+            Assert.False(ModSyncProd.SyncProd(dtProd, dtAgency.Rows.Find(2)));
+            Assert.Equal("OLD", dbAgency.ExecuteScalar("SELECT GROUP_CONCAT(code) FROM hills_product"));
             dbAgency.CloseDB(true);
 
             Assert.False(ModSyncProd.SyncProd(dtProd, dtAgency.Rows.Find(3)));

@@ -16,7 +16,8 @@ namespace ELVONIX.Tests
         private static readonly string m_sFolder = AppDomain.CurrentDomain.BaseDirectory + "클라우드 전송";
 
         // Each schema gets a Hill's product (HP001) and another one (XX999): customer 행복동물병원
-        // buys HP001, customer 다른고객 only XX999.
+        // buys HP001, customer 다른고객 only XX999. Nine more products (ZZ03 to ZZ11) are only in
+        // stock, so the stock sheet has eleven rows.
         private static readonly string[] B3_SEED =
         {
             "DELETE FROM offices", "DELETE FROM employees", "DELETE FROM customers", "DELETE FROM product_m",
@@ -29,7 +30,9 @@ namespace ELVONIX.Tests
             "INSERT INTO hills_product (code, name, ordercnt) VALUES ('HP001', '힐스 사료', 1)",
             "INSERT INTO sale_m VALUES (1, '2026-11-10', 1, 1), (2, '2026-11-11', 2, 1), (3, '2026-12-01', 1, 1)",
             "INSERT INTO sale_d VALUES (1, 1, 1, 3, 30000), (2, 1, 2, 1, 5000), (3, 1, 1, 9, 90000)",
-            "INSERT INTO stock_current VALUES (1, 1, 10), (1, 2, 4)"
+            "INSERT INTO stock_current VALUES (1, 1, 10), (1, 2, 4)",
+            "INSERT INTO product_m VALUES " + string.Join(", ", Enumerable.Range(3, 9).Select(i => $"({i}, 'ZZ{i:00}', '1kg', 'EA')")),
+            "INSERT INTO stock_current VALUES " + string.Join(", ", Enumerable.Range(3, 9).Select(i => $"(1, {i}, 1)"))
         };
 
         private static readonly string[] B5_SEED =
@@ -44,18 +47,19 @@ namespace ELVONIX.Tests
             "INSERT INTO hills_product (code, name, ordercnt) VALUES ('HP001', '힐스 사료', 1)",
             "INSERT INTO sale VALUES ('S1', '2026-11-10', 'C1', '01', 'P1', 3, 30000), ('S2', '2026-11-11', 'C2', '01', 'P2', 1, 5000),"
                 + " ('S3', '2026-12-01', 'C1', '01', 'P1', 9, 90000)",
-            "INSERT INTO invn_real VALUES ('01', 'P1', 10), ('01', 'P2', 4)"
+            "INSERT INTO invn_real VALUES ('01', 'P1', 10), ('01', 'P2', 4)",
+            "INSERT INTO product_m VALUES " + string.Join(", ", Enumerable.Range(3, 9).Select(i => $"('P{i}', 'ZZ{i:00}', '1kg', 'EA')")),
+            "INSERT INTO invn_real VALUES " + string.Join(", ", Enumerable.Range(3, 9).Select(i => $"('01', 'P{i}', 1)"))
         };
 
         /// <summary>
         /// One worker on the thread pool, as the transfer window runs it; fails when its event is
         /// never set.
         /// </summary>
-        private static ModTransMutilThread RunTransfer(int _code)
+        private static ModTransMutilThread RunTransfer(DataRow _nRow)
         {
-            DataRow nRow = TestDb.LoadAgencies().Rows.Find(_code);
             ManualResetEvent doneEvent = new ManualResetEvent(false);
-            ModTransMutilThread worker = new ModTransMutilThread("2026-11-01", "2026-11-30", doneEvent, nRow, 0);
+            ModTransMutilThread worker = new ModTransMutilThread("2026-11-01", "2026-11-30", doneEvent, _nRow, 0);
 
             ThreadPool.QueueUserWorkItem(worker.ThreadPoolCallback, 0);
 
@@ -74,7 +78,7 @@ namespace ELVONIX.Tests
             Directory.CreateDirectory(m_sFolder);
             foreach (string sFile in Directory.GetFiles(m_sFolder, "(" + _code + ")*")) { File.Delete(sFile); }
 
-            ModTransMutilThread worker = RunTransfer(_code);
+            ModTransMutilThread worker = RunTransfer(TestDb.LoadAgencies().Rows.Find(_code));
 
             Assert.True(worker.m_bSuccYn);
             Assert.Equal(_code, worker.m_iCode);
@@ -95,6 +99,7 @@ namespace ELVONIX.Tests
                 Assert.Equal("최종재고", stock.Cell(1, 6).GetString());
                 Assert.Equal(new[] { "HP001", "XX999" }, new[] { stock.Cell(2, 1).GetString(), stock.Cell(3, 1).GetString() });
                 Assert.Equal(10, stock.Cell(2, 6).GetDouble());
+                Assert.Equal("ZZ11", stock.Cell(12, 1).GetString());
 
                 IXLWorksheet cust = workbook.Worksheet("거래처");
                 Assert.Equal(new[] { "상호명", "대표자", "담당자" }, Enumerable.Range(1, 3).Select(c => cust.Cell(1, c).GetString()));
@@ -103,10 +108,19 @@ namespace ELVONIX.Tests
             }
         }
 
-        [Fact]
-        public void Transfer_AgencyThatCantBeOpened_FailsAndStillSetsTheEvent()
+        /// <summary>
+        /// Agency 3's database can't be opened; agency 2's B5 database listed as B3 opens, but its
+        /// queries fail and the export throws.
+        /// </summary>
+        [Theory]
+        [InlineData(3, 0)]
+        [InlineData(2, 1)]
+        public void Transfer_FailingAgency_FailsAndStillSetsTheEvent(int _code, int _agencyType)
         {
-            ModTransMutilThread worker = RunTransfer(3);
+            DataRow nRow = TestDb.LoadAgencies().Rows.Find(_code);
+            nRow["agency_type"] = _agencyType;
+
+            ModTransMutilThread worker = RunTransfer(nRow);
 
             Assert.False(worker.m_bSuccYn);
             Assert.Equal(0, worker.m_iCode);
