@@ -101,10 +101,12 @@ namespace ELVONIX
             saveFileDialog.Filter = "Excel file|*.xlsx";
             if (saveFileDialog.ShowDialog() != true) { return; }
 
+            Excel.Application excelApp = null;
+            Excel.Workbook workbook = null;
             try
             {
-                Excel.Application excelApp = new Excel.Application();
-                Excel.Workbook workbook = excelApp.Workbooks.Add();
+                excelApp = new Excel.Application();
+                workbook = excelApp.Workbooks.Add();
                 Excel.Worksheet worksheet = null;
                 foreach (Excel.Worksheet sheet in workbook.Sheets)
                 {
@@ -134,12 +136,16 @@ namespace ELVONIX
                 worksheet.Range[worksheet.Cells[1, 1], worksheet.Cells[1, colCount]].EntireColumn.AutoFit();
 
                 workbook.SaveAs(saveFileDialog.FileName);
-                workbook.Close(false);
-                excelApp.Quit();
             }
             catch (Exception ex)
             {
                 ExceptionCommon(ex, true);
+            }
+            finally
+            {
+                // Closed and quit also when filling or saving fails, so no Excel process is left.
+                if (workbook != null) { workbook.Close(false); }
+                if (excelApp != null) { excelApp.Quit(); }
             }
         }
 
