@@ -545,14 +545,10 @@ namespace ELVONIX
         {
             if (e.OldValue == e.Value) { return; }
 
-            object OldValue = e.OldValue;
-            object Value = e.Value;
-
-            DataRowView dgRow = (DataRowView)dataGrid1.GetRow(e.RowHandle);
             DataRow nRow = ((DataRowView)e.Row).Row;
 
             // Blank values are refused, and the cell goes back to its old value.
-            if (Value.ToString() == "")
+            if (e.Value.ToString() == "")
             {
                 MessageBox.Show("공백은 허용되지 않습니다.", "확인");
                 nRow[e.Column.FieldName] = e.OldValue;
@@ -573,7 +569,7 @@ namespace ELVONIX
 
                 // SaveAdd refuses a code already in hills_product. On success it adds a fresh
                 // entry row.
-                if (!this.SaveAdd(nRow, Value.ToString()))
+                if (!this.SaveAdd(nRow, e.Value.ToString()))
                 {
                     nRow[e.Column.FieldName] = e.OldValue;
                     return;
@@ -589,7 +585,7 @@ namespace ELVONIX
                 }
 
                 // 업데이트 하되 실패했을 경우 이전 값으로 되돌림.
-                if (!this.SaveUpdate(nRow, e.Column.FieldName, Value.ToString(), OldValue.ToString()))
+                if (!this.SaveUpdate(nRow, e.Column.FieldName, e.Value.ToString(), e.OldValue.ToString()))
                 {
                     // RejectChanges puts the row back to its last accepted values, undoing the
                     // grid edit.
@@ -608,8 +604,6 @@ namespace ELVONIX
         // 편집기 (Text Editor) 열었을 때 값드래그 선택
         private void dataview_Prod_ShownEditor(object sender, EditorEventArgs e)
         {
-            DataRowView nRow = (DataRowView)e.Row;
-
             // SelectAll is queued on the dispatcher so it runs after the editor has been shown and
             // filled. Run directly, the editor's own setup could replace the selection.
             this.Dispatcher.BeginInvoke((Action)(() =>

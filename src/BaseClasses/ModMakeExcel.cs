@@ -54,11 +54,11 @@ namespace ELVONIX.BaseClasses
             // Excel is started once and hosts all three workbooks, so only one process has to be
             // quit and released at the end; alerts are switched off so that SaveAs over an
             // existing file and sheet deletion do not stop on a dialog.
-            Excel.Application sale_ExApp = (Excel.Application)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("00024500-0000-0000-C000-000000000046")));
-            sale_ExApp.DisplayAlerts = false;
-            Excel.Workbook sale_workbook = sale_ExApp.Workbooks.Add(Type.Missing);
-            Excel.Workbook stock_workbook = sale_ExApp.Workbooks.Add(Type.Missing);
-            Excel.Workbook cust_workbook = sale_ExApp.Workbooks.Add(Type.Missing);
+            Excel.Application excelApp = (Excel.Application)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("00024500-0000-0000-C000-000000000046")));
+            excelApp.DisplayAlerts = false;
+            Excel.Workbook sale_workbook = excelApp.Workbooks.Add(Type.Missing);
+            Excel.Workbook stock_workbook = excelApp.Workbooks.Add(Type.Missing);
+            Excel.Workbook cust_workbook = excelApp.Workbooks.Add(Type.Missing);
 
             try
             {
@@ -192,8 +192,8 @@ namespace ELVONIX.BaseClasses
                 cust_workbook.Close(false);
                 Marshal.ReleaseComObject(cust_workbook);
 
-                sale_ExApp.Quit();
-                Marshal.ReleaseComObject(sale_ExApp);
+                excelApp.Quit();
+                Marshal.ReleaseComObject(excelApp);
             }
         }
 

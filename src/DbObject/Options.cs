@@ -158,8 +158,8 @@ namespace ELVONIX.DbObject
 
             if (int.TryParse(GetValue("박스직접입력", "0"), out val)) OptBoxInput = val == 1;
 
-            g_sCardAccount_Buy = GetValue("신용카드계정과목(매입)", "25300").ToString();
-            g_sCardAccount_Sale = GetValue("신용카드계정과목(매출)", "12000").ToString();
+            g_sCardAccount_Buy = GetValue("신용카드계정과목(매입)", "25300");
+            g_sCardAccount_Sale = GetValue("신용카드계정과목(매출)", "12000");
 
             if (int.TryParse(GetValue("실시간잔액여부", "1"), out val)) OptRealBalanceYn = val == 1;
             if (int.TryParse(GetValue("계산서발행매출잠금", "0"), out val)) OptLockTaxedSale = val == 1;
@@ -212,7 +212,6 @@ namespace ELVONIX.DbObject
         /// </summary>
         public bool SetValue(string _key, string _value)
         {
-            string strErr = string.Empty;
             string strSql;
 
             if (m_db.IsExistRow("options", string.Format("optname='{0}'", EscapeSql(_key))))
@@ -306,7 +305,6 @@ namespace ELVONIX.DbObject
         /// </summary>
         public bool SetValue_Agency(string _key, string _value, Database _db)
         {
-            string strErr = string.Empty;
             string strSql;
 
             if (_db.IsExistRow("options", string.Format("optname='{0}'", EscapeSql(_key))))
